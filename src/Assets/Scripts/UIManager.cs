@@ -138,8 +138,8 @@ public class UIManager : MonoBehaviour
         leftBtnObj.GetChild(2).GetComponent<Button>().onClick.AddListener(LeftBtn2);
         leftBtnObj.GetChild(3).GetComponent<Button>().onClick.AddListener(LeftBtn3);
         var center = leftBtnObj.GetChild(4).GetComponent<Button>();
-        AddTriggersListener(center.gameObject, EventTriggerType.PointerDown, BtnRightCenterPressDown);
-        AddTriggersListener(center.gameObject, EventTriggerType.PointerUp, BtnRightCenterPressUp);
+        AddTriggersListener(center.gameObject, EventTriggerType.PointerDown, BtnLeftCenterPressDown);
+        AddTriggersListener(center.gameObject, EventTriggerType.PointerUp, BtnLeftCenterPressUp);
     }
 
     /// <summary>
@@ -152,8 +152,8 @@ public class UIManager : MonoBehaviour
         rightBtnObj.GetChild(2).GetComponent<Button>().onClick.AddListener(RightBtn2);
         rightBtnObj.GetChild(3).GetComponent<Button>().onClick.AddListener(RightBtn3);
         var center = rightBtnObj.GetChild(4).GetComponent<Button>();
-        AddTriggersListener(center.gameObject, EventTriggerType.PointerDown, BtnLeftCenterPressDown);
-        AddTriggersListener(center.gameObject, EventTriggerType.PointerUp, BtnLeftCenterPressUp);
+        AddTriggersListener(center.gameObject, EventTriggerType.PointerDown, BtnRightCenterPressDown);
+        AddTriggersListener(center.gameObject, EventTriggerType.PointerUp, BtnRightCenterPressUp);
     }
 
     /// <summary>
@@ -214,7 +214,7 @@ public class UIManager : MonoBehaviour
     /// <summary>
     /// 中间加速
     /// </summary>
-    private void BtnLeftCenterPressDown(BaseEventData data)
+    private void BtnRightCenterPressDown(BaseEventData data)
     {
         EventController.Broadcast(EventType.PlayBoomToQuicklyBgMusic, 1.3f);
         EventController.Broadcast(EventType.ModifyMoveSpeed, 2f);
@@ -223,7 +223,7 @@ public class UIManager : MonoBehaviour
     /// <summary>
     /// 中间加速结束
     /// </summary>
-    private void BtnLeftCenterPressUp(BaseEventData data)
+    private void BtnRightCenterPressUp(BaseEventData data)
     {
         if (!isGameOver)
         {
@@ -272,7 +272,7 @@ public class UIManager : MonoBehaviour
     /// <summary>
     /// 中间按钮按下
     /// </summary>
-    private void BtnRightCenterPressDown(BaseEventData data)
+    private void BtnLeftCenterPressDown(BaseEventData data)
     {
         isClicked = true;
         ShowTipTxt("这是一个没用的按钮!!");
@@ -281,7 +281,7 @@ public class UIManager : MonoBehaviour
     /// <summary>
     /// 中间按钮抬起
     /// </summary>
-    private void BtnRightCenterPressUp(BaseEventData data)
+    private void BtnLeftCenterPressUp(BaseEventData data)
     {
         isClicked = false;
     }
