@@ -560,8 +560,7 @@ public class UIManager : MonoBehaviour
         if (trigger.triggers.Count == 0)
             trigger.triggers = new List<EventTrigger.Entry>();
         var clickEvent = new EventTrigger.Entry { eventID = eventType };
-        UnityAction<BaseEventData> temp = new UnityAction<BaseEventData>(action);
-        clickEvent.callback.AddListener(temp);
+        clickEvent.callback.AddListener(action);
         trigger.triggers.Add(clickEvent);
     }
 
