@@ -499,8 +499,7 @@ public class UIManager : MonoBehaviour
     private void UpdateTimer()
     {
         startGameCountTime += 1;
-        string time = GetStringTimeForSecond(startGameCountTime);
-        timeTxt.text = time;
+        timeTxt.text = GetStringTimeForSecond(startGameCountTime);
     }
 
     //根据秒数返回时间字符串（00:00:00）
