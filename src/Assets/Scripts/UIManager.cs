@@ -505,7 +505,7 @@ public class UIManager : MonoBehaviour
     //根据秒数返回时间字符串（00:00:00）
     private string GetStringTimeForSecond(int s)
     {
-        string minStr = "";
+        string timeStr = "";
         try
         {
             var hour = s / 3600;
@@ -513,31 +513,31 @@ public class UIManager : MonoBehaviour
             var second = s % 60;
             if (hour < 10)
             {
-                minStr += "0" + hour;
+                timeStr += "0" + hour;
             }
             else
             {
-                minStr += hour;
+                timeStr += hour;
             }
 
-            minStr += ":";
+            timeStr += ":";
             if (min < 10)
             {
-                minStr += "0" + min;
+                timeStr += "0" + min;
             }
             else
             {
-                minStr += min;
+                timeStr += min;
             }
 
-            minStr += ":";
+            timeStr += ":";
             if (second < 10)
             {
-                minStr += "0" + second;
+                timeStr += "0" + second;
             }
             else
             {
-                minStr += second;
+                timeStr += second;
             }
         }
         catch (Exception e)
@@ -545,7 +545,7 @@ public class UIManager : MonoBehaviour
             Debug.LogError("Catch:" + e.Message);
         }
 
-        return minStr;
+        return timeStr;
     }
 
     /// <summary>
